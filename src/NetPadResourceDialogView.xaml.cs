@@ -117,5 +117,29 @@ namespace DalviTra
         {
             this.Visibility = Visibility.Collapsed;
         }
+
+        /// <summary>
+        /// A click on a row, once it has selected the row; the row's buttons handle their own clicks.
+        /// </summary>
+        private void NetPadRow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            (DataContext as NetPadResourceDialogVM).SingleClickCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// The delete confirmation opens unanswered, so that confirming sets DeleteIsOk anew.
+        /// </summary>
+        private void deletePanel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (deletePanel.IsVisible)
+            {
+                (DataContext as NetPadResourceDialogVM).DeleteIsOk = null;
+            }
+        }
+
+        private void DeleteCancel_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as NetPadResourceDialogVM).DeleteIsShow = false;
+        }
     }
 }

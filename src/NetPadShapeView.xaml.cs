@@ -70,6 +70,8 @@ namespace DalviTra
                  // Assumes the DataContext is a shape view model carrying NetPad extension data;
                  // otherwise this throws.
                  NetPadExtStyle ext = (this.DataContext as IShapeBaseVM).Shape.extensionStyle as NetPadExtStyle;
+                 // The board id is what UpdateNetPadUrl and the double-click read back.
+                 webGrid.Tag = ext.id;
                  if (UserInfo.IfLogin)
                  {
                      // The NetPad code is requested before the URL update message is sent.

@@ -2,6 +2,7 @@ using DalviTra;
 using NetPadServiceStub;
 using System;
 using System.Linq;
+using System.Threading;
 
 namespace NetPadExample
 {
@@ -30,6 +31,8 @@ namespace NetPadExample
                 {
                     Console.WriteLine($"{board.id}\t{board.heading}");
                 }
+                // The dialog caches the list in the background; the host would still be running.
+                SpinWait.SpinUntil(() => ConfigParam.Get(dialog.DBNetPadKey) != null, 5000);
             }
         }
     }

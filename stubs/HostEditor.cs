@@ -56,10 +56,8 @@ namespace DalviTraModel
 
     public class MultiRightMenuModel
     {
-        public static readonly MultiRightMenuModel Open = new MultiRightMenuModel { Type = RightMenuType.打开 };
-        public static readonly MultiRightMenuModel Edit = new MultiRightMenuModel { Type = RightMenuType.编辑 };
-
-        public RightMenuType Type { get; private set; }
+        public static readonly MultiRightMenuModel Open = new MultiRightMenuModel();
+        public static readonly MultiRightMenuModel Edit = new MultiRightMenuModel();
     }
 
     public interface IShapeManager

@@ -7,14 +7,19 @@ namespace DalviTra
     /// </summary>
     public static class HttpParam
     {
-        private static string Code => Uri.EscapeDataString(GlobalConfig.NetPadCode ?? string.Empty);
+        private static string Code => Escape(GlobalConfig.NetPadCode);
+
+        private static string Escape(string value)
+        {
+            return Uri.EscapeDataString(value ?? string.Empty);
+        }
 
         /// <summary>
         /// 获取用户画板令牌
         /// </summary>
         public static string GetNetPadCodeURL(string userId, string accessToken)
         {
-            return $"{GlobalConfig.NetPadServer}netpad/code?user_id={Uri.EscapeDataString(userId ?? string.Empty)}&access_token={Uri.EscapeDataString(accessToken ?? string.Empty)}";
+            return $"{GlobalConfig.NetPadServer}netpad/code?user_id={Escape(userId)}&access_token={Escape(accessToken)}";
         }
 
         /// <summary>
@@ -30,7 +35,7 @@ namespace DalviTra
         /// </summary>
         public static string GetNetPadCategoryURL(string id, int pageSize, int pageNo)
         {
-            return $"{GlobalConfig.NetPadServer}netpad/boards?category_id={Uri.EscapeDataString(id ?? string.Empty)}&page_size={pageSize}&page={pageNo}&code={Code}";
+            return $"{GlobalConfig.NetPadServer}netpad/boards?category_id={Escape(id)}&page_size={pageSize}&page={pageNo}&code={Code}";
         }
 
         /// <summary>
@@ -54,7 +59,7 @@ namespace DalviTra
         /// </summary>
         public static string DeleteNetPadById(string id)
         {
-            return "id=" + Uri.EscapeDataString(id ?? string.Empty);
+            return "id=" + Escape(id);
         }
 
         /// <summary>
@@ -62,7 +67,7 @@ namespace DalviTra
         /// </summary>
         public static string GetLocalNetPadURL(string padId)
         {
-            return $"{GlobalConfig.NetPadServer}netpad/board?id={Uri.EscapeDataString(padId ?? string.Empty)}&code={Code}";
+            return $"{GlobalConfig.NetPadServer}netpad/board?id={Escape(padId)}&code={Code}";
         }
     }
 }

@@ -48,9 +48,8 @@ namespace DalviTra.CefSharpWeb
         {
             Text = url;
             string id = HttpUtility.ParseQueryString(new Uri(url).Query)["id"];
-            AsynHelper.AsynDo(() => HttpHelper.Get(url, false, false,
-                (body, response) => MessengerHelper.Send(NetPadEvents.WebLoadedResult, new NePadLoadedResult { id = id, IsSuccess = true }),
-                (message, response) => MessengerHelper.Send(NetPadEvents.WebLoadedResult, new NePadLoadedResult { id = id, IsSuccess = false })));
+            void Report(bool isSuccess) => MessengerHelper.Send(NetPadEvents.WebLoadedResult, new NePadLoadedResult { id = id, IsSuccess = isSuccess });
+            AsynHelper.AsynDo(() => HttpHelper.Get(url, false, false, (body, response) => Report(true), (message, response) => Report(false)));
         }
 
         public void ExecuteJavaScriptAsync(string script)

@@ -14,7 +14,7 @@ namespace DalviTra
         public string id { get; set; }
         public string name { get; set; }
         /// <summary>
-        /// A leaf has an empty list.
+        /// A leaf has an empty list, or none.
         /// </summary>
         public List<NetPadCategory> childrens { get; set; }
         /// <summary>

@@ -340,6 +340,7 @@ namespace DalviTra
                                 }
 
                             }
+                            IsShowLodingPic = false;
 
                         }
                         catch (Exception)
@@ -390,7 +391,7 @@ namespace DalviTra
                         {
                             for (int j = 0; j < NetPadDataItem.Count; j++)
                             {
-                                if (!NetPadDataItem[j].heading.Contains(searchText))
+                                if (NetPadDataItem[j].heading?.Contains(searchText) != true)
                                 {
                                     NetPadDataItem.Remove(NetPadDataItem[j]);
                                     // Stepping j back after a removal keeps the next item, which
@@ -463,10 +464,13 @@ namespace DalviTra
                 return _closeSerchCommand ?? (_closeSerchCommand = new RelayCommand(() =>
                 {
                     // Clearing SearchText also schedules a debounced NetPadSearch. The direct
-                    // reload below gives an immediate unfiltered list, and the debounced call
-                    // repeats it about 400 ms later.
+                    // reload below gives an immediate unfiltered list, when a chapter is
+                    // selected, and the debounced call repeats it about 400 ms later.
                     SearchText = "";
-                    LoadNetPadResourceByCategoryId(SelectedContents.id, SearchText);
+                    if (SelectedContents != null)
+                    {
+                        LoadNetPadResourceByCategoryId(SelectedContents.id, SearchText);
+                    }
                 }));
             }
            

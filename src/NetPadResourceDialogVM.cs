@@ -289,14 +289,15 @@ namespace DalviTra
         /// </summary>
         private void SaveDataToDB()
         {
+            List<NetPadExtStyle> boards = NetPadExtsList.ToList();
             //开线程 保证页面刷新
             AsynHelper.AsynDo(() =>
             {
                 try
                 {
-                    // Serializes the whole current list, so the cache holds only the last page
-                    // fetched, not every page.
-                    string data = JSON.ToJSON(NetPadExtsList);
+                    // Serializes a copy of the whole current list, taken before the thread
+                    // starts, so the cache holds only the last page fetched, not every page.
+                    string data = JSON.ToJSON(boards);
                     if (!string.IsNullOrEmpty(data))
                     {
                         ConfigParam.Set(DBNetPadKey, data);
@@ -514,13 +515,15 @@ namespace DalviTra
                             IsMyNetPad =true;
                             return;
                         }
+                        // The mode is switched before TotalPage is set, as leaving "my boards"
+                        // resets the page fields.
+                        IsMyNetPad = false;
                         NetPadExtsList.Clear();
                         TotalPage = netData.response.content.last_page;
                         foreach (var item in netData.response.content.data)
                         {
                             this.NetPadExtsList.Add(item);
                         }
-                        IsMyNetPad = false;
                         SetLoadFinishString();
                     }
                 }
@@ -551,9 +554,10 @@ namespace DalviTra
         private void OnRetry()
         {
             // Retry also asks for the tree again, as a failed tree load leaves stages empty and
-            // the early return does not block it.
+            // the early return does not block it. The chosen category decides what is reloaded,
+            // as IsMyNetPad only turns false once a category has loaded.
             LoadNetPadCategoryData();
-            if (IsMyNetPad)
+            if (CurrentCategory == null)
             {
                 LoadMyNetPadResource();
             }
@@ -626,9 +630,9 @@ namespace DalviTra
         {
             try
             {
-                // A negative index means nothing is selected in the list, so the row is found by
-                // the board id from the command.
-                if (SelectedNetPadIndex < 0)
+                // When nothing is selected in the list, or the selected row is another board,
+                // the row is found by the board id from the command.
+                if (SelectedNetPadIndex < 0 || NetPadExtsList[SelectedNetPadIndex].id != id)
                 {
                     var temp = NetPadExtsList.FirstOrDefault(p => p.id == id);
                     SelectedNetPadIndex = NetPadExtsList.IndexOf(temp);
@@ -689,9 +693,16 @@ namespace DalviTra
                         {
                             DeleteIsShow = false;
                             MessageText = "删除成功";
-                            // After a delete the "my boards" list is reloaded from the server at
-                            // the current page.
-                            LoadMyNetPadResource();
+                            // After a delete the list shown, "my boards" or the chosen category,
+                            // is reloaded from the server at the current page.
+                            if (CurrentCategory == null)
+                            {
+                                LoadMyNetPadResource();
+                            }
+                            else
+                            {
+                                LoadNetPadResourceByCategoryId(currentCategory.id);
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -754,9 +765,9 @@ namespace DalviTra
             NetPadCategory data = item as NetPadCategory;
             if (data != null)
             {
-                // Only a leaf is loaded as a category; a node with children just toggles its
-                // expansion. A node whose childrens is null is neither loaded nor toggled here.
-                if (data.childrens?.Count == 0)
+                // Only a leaf, with an empty or null childrens, is loaded as a category; a node
+                // with children just toggles its expansion.
+                if (data.childrens == null || data.childrens.Count == 0)
                 {
                     CurrentCategory = data;
                 }

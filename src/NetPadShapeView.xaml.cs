@@ -27,6 +27,11 @@ namespace DalviTra
             //打开画板
             MessengerHelper.Register(this, NetPadEvents.OpenNetPad, (msg) =>
             {
+                // Only the view showing that board opens it, so one window opens, not one a view.
+                if (Convert.ToString(msg.data) != Convert.ToString(webGrid.Tag))
+                {
+                    return;
+                }
                 CommonUtils.OpenDalviTraBrowser(GetUrl(Convert.ToString(msg.data)));
             });
             //编辑之后更新画板URl
@@ -138,6 +143,8 @@ namespace DalviTra
                 return;
             }
             string url = GetUrl(id);
+            // Set before the load starts, so Retry reloads this id even when the attempt throws.
+            currentId = id;
             try
             {
                 defaultImage.Visibility = Visibility.Visible;
@@ -154,12 +161,11 @@ namespace DalviTra
                     // URL.
                     browser.LoadUrl(url, UserInfo.Token.access_token);
                 }
-                // Set only after the load starts without throwing, so a failed attempt keeps the
-                // previous id for Retry.
-                currentId = id;
             }
             catch (Exception e)
             {
+                txtMsg.Text = "加载失败，请检查网络后";
+                btnRetry.Visibility = Visibility.Visible;
                 LogHelper.Log("画板加载出错");
                 LogHelper.Log(e);
             }

@@ -69,7 +69,13 @@ namespace NetPad.Tests
             Assert.Equal("1.1 正数和负数", dialog.CurrentTitle);
             Assert.Equal(new[] { 1, 2, 3 }, Ids());
             Assert.Equal(1, dialog.PageNo);
+            Assert.Equal(1, dialog.TotalPage);
             Assert.False(dialog.IsMyNetPad);
+
+            // A chapter the service sends without a children list is a leaf too.
+            dialog.ClickTreeItemCommand.Execute(dialog.CategoryTreeList[1]);
+            Assert.Equal("第二章 整式的加减", dialog.CurrentTitle);
+            Assert.Equal(new[] { 6, 7, 15 }, Ids());
 
             dialog.MyNetpadCommand.Execute(null);
             Assert.Equal("我的画板", dialog.CurrentTitle);
@@ -92,6 +98,15 @@ namespace NetPad.Tests
             Assert.False(dialog.DeleteIsShow);
             Assert.Equal("删除成功", dialog.MessageText);
             Assert.Equal(new[] { 1, 2, 6, 7, 8, 10, 11, 12, 13, 15 }, Ids());
+
+            // In a category, that category's list is the one reloaded.
+            dialog.CurrentGradeModel = dialog.GradeList[1];
+            dialog.ClickTreeItemCommand.Execute(dialog.CategoryTreeList[0].childrens[0]);
+            dialog.OnDeleteCommand.Execute(2);
+            dialog.DeleteIsOk = null;
+            dialog.DeleteIsOk = true;
+            Assert.Equal(new[] { 1, 3 }, Ids());
+            Assert.Null(dialog.MsgText);
         }
 
         [Fact]
@@ -103,6 +118,13 @@ namespace NetPad.Tests
 
             Assert.Equal(3, dialog.SelectedNetPadIndex);
             Assert.True(File.Exists(dialog.NetPadExtsList[3].thumbnail_local_path));
+
+            // The pressed row's board is inserted, not the selected one's.
+            dialog.SelectedNetPadIndex = 1;
+            dialog.InsertCommand.Execute(8);
+            Assert.Equal(5, dialog.SelectedNetPadIndex);
+            Assert.True(File.Exists(dialog.NetPadExtsList[5].thumbnail_local_path));
+            Assert.Null(dialog.NetPadExtsList[1].thumbnail_local_path);
         }
 
         [Fact]
@@ -159,6 +181,15 @@ namespace NetPad.Tests
             dialog.RetryCommand.Execute(null);
             Assert.Equal(new[] { 15, 16 }, Ids());
             Assert.Null(dialog.MsgText);
+
+            // A category that failed to load is what retry asks for again.
+            dialog.CurrentGradeModel = dialog.GradeList[1];
+            GlobalConfig.NetPadServer = DeadAddress();
+            dialog.ClickTreeItemCommand.Execute(dialog.CategoryTreeList[0].childrens[0]);
+            Assert.Empty(dialog.NetPadExtsList);
+            GlobalConfig.NetPadServer = address;
+            dialog.RetryCommand.Execute(null);
+            Assert.Equal(new[] { 1, 2, 3 }, Ids());
         }
 
         [Fact]

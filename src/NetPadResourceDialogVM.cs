@@ -515,15 +515,13 @@ namespace DalviTra
                             IsMyNetPad =true;
                             return;
                         }
-                        // The mode is switched before TotalPage is set, as leaving "my boards"
-                        // resets the page fields.
-                        IsMyNetPad = false;
                         NetPadExtsList.Clear();
                         TotalPage = netData.response.content.last_page;
                         foreach (var item in netData.response.content.data)
                         {
                             this.NetPadExtsList.Add(item);
                         }
+                        IsMyNetPad = false;
                         SetLoadFinishString();
                     }
                 }
@@ -554,10 +552,9 @@ namespace DalviTra
         private void OnRetry()
         {
             // Retry also asks for the tree again, as a failed tree load leaves stages empty and
-            // the early return does not block it. The chosen category decides what is reloaded,
-            // as IsMyNetPad only turns false once a category has loaded.
+            // the early return does not block it.
             LoadNetPadCategoryData();
-            if (CurrentCategory == null)
+            if (IsMyNetPad)
             {
                 LoadMyNetPadResource();
             }
@@ -695,7 +692,7 @@ namespace DalviTra
                             MessageText = "删除成功";
                             // After a delete the list shown, "my boards" or the chosen category,
                             // is reloaded from the server at the current page.
-                            if (CurrentCategory == null)
+                            if (IsMyNetPad)
                             {
                                 LoadMyNetPadResource();
                             }
@@ -845,6 +842,9 @@ namespace DalviTra
                     {
                         if (currentCategory.childrens == null || currentCategory.childrens.Count == 0)
                         {
+                            // Choosing a category leaves "my boards" at once, so retry, paging and
+                            // delete reload this category even before it has loaded.
+                            IsMyNetPad = false;
                             // Writes the fields, not the properties, so the page reset does not
                             // start its own load on top of the category load below.
                             totalPage = 0;

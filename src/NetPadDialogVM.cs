@@ -158,17 +158,17 @@ namespace DalviTra
 
 
 
-        private NetPadCategory _nepadCategoryRoot;
+        private NetPadCategory _netPadCategoryRoot;
         /// <summary>
-        /// Nepad分类根节点
+        /// NetPad分类根节点
         /// </summary>
-        public NetPadCategory NepadCategoryRoot
+        public NetPadCategory NetPadCategoryRoot
         {
-            get { return _nepadCategoryRoot; }
+            get { return _netPadCategoryRoot; }
             set
             {
-                _nepadCategoryRoot = value;
-                RaisePropertyChanged("NepadCategoryRoot");
+                _netPadCategoryRoot = value;
+                RaisePropertyChanged("NetPadCategoryRoot");
             }
         }
 
@@ -249,7 +249,7 @@ namespace DalviTra
 
         private ObservableCollection<NetPadExtStyle> _netPadDataItem;
         /// <summary>
-        /// Nepad资源数据
+        /// NetPad资源数据
         /// </summary>
         public ObservableCollection<NetPadExtStyle> NetPadDataItem
         {
@@ -297,12 +297,12 @@ namespace DalviTra
                             {
                                 try
                                 {
-                                    NepadCategoryRoot = resultModel.response.content[0];
-                                    if (NepadCategoryRoot?.childrens?.Count > 0)
+                                    NetPadCategoryRoot = resultModel.response.content[0];
+                                    if (NetPadCategoryRoot?.childrens?.Count > 0)
                                     {
-                                        List<NetPadCategory> sectionDataItem = NepadCategoryRoot?.childrens;
+                                        List<NetPadCategory> sectionDataItem = NetPadCategoryRoot?.childrens;
                                         SectionDataItem.Clear();
-                                        for (int i = 0; i < NepadCategoryRoot?.childrens?.Count; i++)
+                                        for (int i = 0; i < NetPadCategoryRoot?.childrens?.Count; i++)
                                         {
                                             // Sections are reordered so that "小学" is always first
                                             // and "初中" sits right after it, whatever order the
@@ -353,7 +353,7 @@ namespace DalviTra
                         // On a request failure the root and section list are replaced with empty
                         // ones. Because SectionDataItem is then empty, the next Show retries the
                         // load.
-                        NepadCategoryRoot = new NetPadCategory();
+                        NetPadCategoryRoot = new NetPadCategory();
                         SectionDataItem = new ObservableCollection<NetPadCategory>();
                         StatusText = string.Empty;
                         IsShowLodingPic = false;
@@ -477,7 +477,7 @@ namespace DalviTra
          }
         private RelayCommand<NetPadExtStyle> _selectedNetPadCommand;
         /// <summary>
-        /// 选择Nepad
+        /// 选择NetPad
         /// </summary>
         public RelayCommand<NetPadExtStyle> SelectedNetPadCommand
         {

@@ -27,7 +27,7 @@ namespace DalviTra
         private long lastClickTime;
 
         /// <summary>
-        /// 双击修改 <see cref="NetpadResourceList"/>时 最近一次单击的索引
+        /// 双击修改 <see cref="NetPadExtsList"/>时 最近一次单击的索引
         /// </summary>
         private int lastIndex;
 
@@ -134,7 +134,7 @@ namespace DalviTra
         /// <summary>
         /// 是否删除
         /// </summary>
-        private RelayCommand<int> onDeleteComand;
+        private RelayCommand<int> onDeleteCommand;
 
         /// <summary>
         /// 插入画板
@@ -431,7 +431,7 @@ namespace DalviTra
         {
             // The category tree and stages are fetched once; later calls return early when both
             // are already filled.
-            if (NepadCategoryRoot?.childrens.Count > 0)
+            if (NetPadCategoryRoot?.childrens.Count > 0)
             {
                 if (GradeList?.Count > 0)
                 {
@@ -447,10 +447,10 @@ namespace DalviTra
                     {
                         try
                         {
-                            NepadCategoryRoot = model.response.content[0];
-                            if (NepadCategoryRoot?.childrens?.Count > 0)
+                            NetPadCategoryRoot = model.response.content[0];
+                            if (NetPadCategoryRoot?.childrens?.Count > 0)
                             {
-                                List<ComboxItemModel> list = NepadCategoryRoot?.childrens?.Select(p => new ComboxItemModel { Id = p.id, Name = p.name })?.ToList();
+                                List<ComboxItemModel> list = NetPadCategoryRoot?.childrens?.Select(p => new ComboxItemModel { Id = p.id, Name = p.name })?.ToList();
                                 GradeList.Clear();
                                 // Orders stages so "小学" comes first and "初中" right after it; other
                                 // stages keep server order after them. For server order [初中, 高中,
@@ -735,7 +735,7 @@ namespace DalviTra
         /// <summary>
         /// 修改画板名称 点击 处理鼠标事件
         /// </summary>
-        private void OnSingelClick()
+        private void OnSingleClick()
         {
             long nowTime = TimeHelper.GetTimeStamp();
             // Two clicks on the same row within 300 ms count as a double-click and open the board;
@@ -880,7 +880,7 @@ namespace DalviTra
         /// <summary>
         /// 目录树根节点
         /// </summary>
-        public NetPadCategory NepadCategoryRoot
+        public NetPadCategory NetPadCategoryRoot
         {
             get;
             private set;
@@ -960,7 +960,7 @@ namespace DalviTra
                     RaisePropertyChanged("CurrentGradeModel");
                     // Choosing a stage shows the children of that stage's first child as the tree,
                     // and marks each top node as a root.
-                    var temp = NepadCategoryRoot?.childrens?.FirstOrDefault(p => p.id == currentGradeModel.Id);
+                    var temp = NetPadCategoryRoot?.childrens?.FirstOrDefault(p => p.id == currentGradeModel.Id);
                     if (temp != null && temp.childrens?.Count > 0)
                     {
                         CategoryTreeList = temp.childrens?[0].childrens;
@@ -1265,14 +1265,14 @@ namespace DalviTra
         {
             get
             {
-                if (onDeleteComand == null)
+                if (onDeleteCommand == null)
                 {
-                    onDeleteComand = new RelayCommand<int>((int id) =>
+                    onDeleteCommand = new RelayCommand<int>((int id) =>
                     {
                         OnDeleteEvent(id);
                     });
                 }
-                return onDeleteComand;
+                return onDeleteCommand;
             }
         }
 
@@ -1318,7 +1318,7 @@ namespace DalviTra
             {
                 if (singleClickCommand == null)
                 {
-                    singleClickCommand = new RelayCommand(OnSingelClick);
+                    singleClickCommand = new RelayCommand(OnSingleClick);
                 }
                 return singleClickCommand;
             }

@@ -293,7 +293,7 @@ namespace DalviTra
                             RootNetPadCategory resultModel = fastJSON.JSON.ToObject<RootNetPadCategory>(response.Data);
                             // Only the first content entry is used as the category root. Its
                             // children are the school stages.
-                            if (resultModel is RootNetPadCategory && resultModel.response?.content?.Count > 0)
+                            if (resultModel != null && resultModel.response?.content?.Count > 0)
                             {
                                 try
                                 {
@@ -333,10 +333,10 @@ namespace DalviTra
                                     }
                                     IsShowLodingPic = false;
                                 }
-                                catch (Exception eee)
+                                catch (Exception ex)
                                 {
                                     IsShowLodingPic = false;
-                                    LogHelper.Log(eee.Message);
+                                    LogHelper.Log(ex.Message);
                                 }
 
                             }
@@ -376,12 +376,12 @@ namespace DalviTra
         {
             IsShowEmpty = false;
             //显示999个数据
-            HttpHelper.Get(HttpParam.GetNetPadCategoryURL(id, 999,1), false, false, (st, s) =>
+            HttpHelper.Get(HttpParam.GetNetPadCategoryURL(id, 999,1), false, false, (st, model) =>
             {
                 try
                 {
-                    RootNetPadData rndata = s.GetData<RootNetPadData>();
-                    if (rndata is RootNetPadData && rndata.response.content.data != null)
+                    RootNetPadData rndata = model.GetData<RootNetPadData>();
+                    if (rndata != null && rndata.response.content.data != null)
                     {
                         NetPadDataItem = new ObservableCollection<NetPadExtStyle>(rndata.response.content.data);
                         // Filtering happens on the client after the whole chapter has been
@@ -490,7 +490,7 @@ namespace DalviTra
                         // The thumbnail must be downloaded into the presentation first. The shape
                         // is built from thumbnail_local_path, so it is added only after a
                         // successful download.
-                        DalviTra.HttpDownloadHelper.DownloadFileToPresentation(data.thumbnail_url, (string name, bool ifSuccess) =>
+                        HttpDownloadHelper.DownloadFileToPresentation(data.thumbnail_url, (string name, bool ifSuccess) =>
                          {
                              if (ifSuccess)
                              {
@@ -509,22 +509,22 @@ namespace DalviTra
         /// <returns></returns>
         private string GetSection(string section)
         {
-            string ss = "小学";
+            string sectionName = "小学";
             switch (section)
             {
                 case "0":
-                    ss = "小学";
+                    sectionName = "小学";
                     break;
                 case "1":
-                    ss = "初中";
+                    sectionName = "初中";
                     break;
                 case "2":
-                    ss = "高中";
+                    sectionName = "高中";
                     break;
                 default:
                     break;
             }
-            return ss;
+            return sectionName;
         }
     }
 }

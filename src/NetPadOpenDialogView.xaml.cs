@@ -207,7 +207,7 @@ namespace DalviTra
             if (browser == null)
             {
                 browser = WebBrowserHelper.CreateBrowser(url);
-                webGrid.Children.Add((browser as UIElement));
+                webGrid.Children.Add(browser as UIElement);
             }
             else
             {

@@ -490,7 +490,7 @@ namespace DalviTra
                     CodePastDue(response.Data);
                     Console.WriteLine(ex.Message);
                 }
-            }, default(Action<HttpRquestHelper.HttpResponseData>));
+            }, null);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace DalviTra
                 defaultImage.Visibility = Visibility.Visible;
             });
 
-            this.Unloaded += (e, p) =>
+            this.Unloaded += (sender, args) =>
             {
                 // The browser is removed from the tree before disposal, and the field is nulled so
                 // a later load creates a new one.
@@ -70,7 +70,7 @@ namespace DalviTra
                 }
             };
 
-            this.Loaded += (e, p) =>
+            this.Loaded += (sender, args) =>
              {
                  // Assumes the DataContext is a shape view model carrying NetPad extension data;
                  // otherwise this throws.
@@ -153,7 +153,7 @@ namespace DalviTra
                 if (browser == null)
                 {
                     browser = WebBrowserHelper.CreateBrowser(url);
-                    webGrid.Children.Add((browser as UIElement));
+                    webGrid.Children.Add(browser as UIElement);
                 }
                 else
                 {

@@ -331,11 +331,9 @@ namespace DalviTra
                                         // request.
                                         SelectedSection = SectionDataItem[0];                                    
                                     }
-                                    IsShowLodingPic = false;
                                 }
                                 catch (Exception ex)
                                 {
-                                    IsShowLodingPic = false;
                                     LogHelper.Log(ex.Message);
                                 }
 
